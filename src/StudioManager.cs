@@ -1,0 +1,110 @@
+using System.Text.Json;
+using CommonAPI.Services;
+
+namespace SYNCROOM;
+
+/// <summary>
+/// Watches chat notifications from the core and asks for a window flash when the last message id
+/// changes.
+/// </summary>
+internal class StudioManager
+{
+    internal enum WidgetId
+    {
+        undefined = 0x00,
+        Enter,
+        Exit,
+        Property,
+        Link,
+        IsOwner,
+        Tweet,
+        Reconnect,
+        ClientIds,
+        MemberIndex,
+        MemberEntryIndex,
+        MemberState,
+        UserId,
+        Nickname,
+        Avatar,
+        Part,
+        CheckInTime,
+        IsRoomConnection,
+        RoomConnectionInvitations,
+        InviteRoomConnection,
+        CancelRoomConnection,
+        AcceptRoomConnection,
+        DeclineRoomConnection,
+        RoomConnectionId,
+        ExitRoomConnection,
+        SendChatMessage,
+        ChatMessages,
+        EjectConnectedRoom,
+        IsLinkRoomOwner,
+        ClickLinkCopy,
+        LogSelectedSong,
+        ChatDraft,
+        ChatReadContext,
+    }
+
+    internal int? ChatLastId { get; private set; } = null;
+    internal StudioManager()
+    {
+        Broadcaster.ServiceSubscription += OnPosted;
+    }
+
+    private void OnPosted(Broadcaster.ServiceNotificationEventArgs args)
+    {
+        // Notifications from every other service share this subscription and are ignored here.
+        if (args.Notification.ServiceId != "5021EF14-B2BC-41AE-B3E3-CA5478D41E05")
+        {
+            return;
+        }
+        const StudioManager.WidgetId chatMessagesId = StudioManager.WidgetId.ChatMessages;
+        if (args.Notification.WidgetId == (Int32)chatMessagesId && args.Notification.Error.Code == Services.Success)
+        {
+            try
+            {
+                var valueJson = args.Notification.Value?.GetString();
+                if (valueJson != null)
+                {
+                    var chatMessageList = JsonSerializer.Deserialize<ChatMessageList>(valueJson);
+                    if (chatMessageList.ChatMessage is { Length: > 0 })
+                    {
+                        var lastChatId = chatMessageList.ChatMessage.Last().Id;
+                        // The first list after startup or after an empty list only records the id,
+                        // so existing history never triggers a flash; an unchanged last id means
+                        // no new message.
+                        if (lastChatId != null && ChatLastId != null && ChatLastId != lastChatId)
+                        {
+                            RequestFlashWindow("5371CF4B-719A-4C85-B056-938642B3F99D");
+                        }
+                        ChatLastId = lastChatId;
+                    }
+                    else
+                    {
+                        // An empty or missing list resets the baseline, so the next non-empty list
+                        // is treated as a first load.
+                        ChatLastId = null;
+                    }
+                }
+            }
+            catch {}
+        }
+    }
+
+    /// <summary>
+    /// Posting is best effort; a failing subscriber must not break chat tracking.
+    /// </summary>
+    private void RequestFlashWindow(string id)
+    {
+        try
+        {
+            Broadcaster.Post(new Notification
+            {
+                Key = Broadcaster.NotificationKey.FlashWindowRequested,
+                Object = id,
+            });
+        }
+        catch {}
+    }
+}
