@@ -1,6 +1,8 @@
 using System.Runtime.InteropServices;
 using Microsoft.UI;
 using Microsoft.UI.Windowing;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.Web.WebView2.Core;
 using SYNCROOM.Design;
 using SYNCROOM.Designer;
 using WinRT.Interop;
@@ -69,6 +71,53 @@ public class BaseWindow : Microsoft.UI.Xaml.Window
                     new (Math.Min(maxWidth, Math.Max(clientWidth, minWidth)), Math.Min(maxHeight, Math.Max(clientHeight, minHeight))));
             }
         }
+    }
+
+    /// <summary>
+    /// Sizes the window to its designer's default, scaled to physical pixels.
+    /// </summary>
+    protected void ResizeToDefault()
+    {
+        var scale = DisplayScale;
+        AppWindow.ResizeClient(new((int)(designer.DefaultWidth * scale), (int)(designer.DefaultHeight * scale)));
+    }
+
+    /// <summary>
+    /// Hosts the tool's page in a WebView2 registered with the app's WebCommunicator under the tool
+    /// id; the page is shown only when the engine accepts its local file.
+    /// </summary>
+    private protected async void PresentContent(string toolId, IApp app)
+    {
+        var webView = new WebView2();
+        Content = webView;
+        var communicator = app.WebCommunicator;
+        var closed = false;
+        CoreWebView2? coreWebView = null;
+        Closed += (_, _) =>
+        {
+            closed = true;
+            if (coreWebView is not null) communicator.Unregister(coreWebView);
+        };
+        try
+        {
+            await webView.EnsureCoreWebView2Async();
+            // The window may have closed while the browser started.
+            if (closed) return;
+            coreWebView = webView.CoreWebView2;
+            coreWebView.SetVirtualHostNameToFolderMapping(
+                UriConfig.UI.VirtualHostName, UriConfig.UI.BaseDirectory.LocalPath, CoreWebView2HostResourceAccessKind.Allow);
+            communicator.Register(coreWebView, toolId);
+            coreWebView.WebMessageReceived += (sender, args) =>
+            {
+                // A message that is not a string is dropped.
+                try { communicator.CallCore(args.TryGetWebMessageAsString(), sender); } catch { }
+            };
+            if (UriConfig.UI.BaseUri(toolId) is {} file && communicator.ValidateContent(file, coreWebView))
+            {
+                webView.Source = UriConfig.UI.VirtualUri(toolId, app.LanguageSystem.Language, app.CountrySystem.Country);
+            }
+        }
+        catch { }
     }
 
     internal bool isActive()

@@ -101,7 +101,7 @@ internal class StudioManager
         {
             Broadcaster.Post(new Notification
             {
-                Key = Broadcaster.NotificationKey.FlashWindowRequested,
+                Key = NotificationKey.FlashWindowRequested,
                 Object = id,
             });
         }

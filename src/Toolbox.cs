@@ -144,7 +144,7 @@ internal class Toolbox : IToolInfoProvidable
             windowStatusMap[id] = status;
             Broadcaster.Post(new Notification
             {
-                Key = Broadcaster.NotificationKey.PinToolRequested,
+                Key = NotificationKey.PinToolRequested,
                 Object = (id, isPinned),
             });
         }
@@ -163,7 +163,7 @@ internal class Toolbox : IToolInfoProvidable
             {
                 Broadcaster.Post(new Notification
                 {
-                    Key = Broadcaster.NotificationKey.DockToolRequested,
+                    Key = NotificationKey.DockToolRequested,
                     Object = id,
                 });
             }

@@ -113,6 +113,11 @@ namespace SYNCROOM.UriConfig {
             get => global::System.IO.Path.Combine(SpecialDirectoryUrl, "enable-codecache");
         }
     }
+    internal static class System {
+        internal static global::System.String WebViewUserDataUrl {
+            get => global::System.IO.Path.Combine(Settings.DirectoryUrl, "WebView2");
+        }
+    }
     internal static class AudioFile {
         internal static readonly global::System.String[] SupportedFormats = new global::System.String[] {
             "wav",
