@@ -62,6 +62,28 @@ internal class SystemInterop
     }
 
     /// <summary>
+    /// The work areas of the attached displays, in virtual-screen coordinates.
+    /// </summary>
+    internal static List<ContentFrame> GetWorkAreas()
+    {
+        var workAreas = new List<ContentFrame>();
+        NativeMethods.MonitorEnumProc callback = (hMonitor, _, _, _) =>
+        {
+            var info = new NativeMethods.MonitorInfo { Size = Marshal.SizeOf<NativeMethods.MonitorInfo>() };
+            if (NativeMethods.GetMonitorInfo(hMonitor, ref info))
+            {
+                var area = info.WorkArea;
+                workAreas.Add(new ContentFrame { X = area.Left, Y = area.Top, Width = area.Right - area.Left, Height = area.Bottom - area.Top });
+            }
+            return true;
+        };
+        NativeMethods.EnumDisplayMonitors(IntPtr.Zero, IntPtr.Zero, callback, IntPtr.Zero);
+        // The callback stays referenced until the enumeration has returned.
+        GC.KeepAlive(callback);
+        return workAreas;
+    }
+
+    /// <summary>
     /// Runs on a thread chosen by the power manager, not the UI thread. Only suspend and automatic
     /// resume are forwarded; all other event types are ignored, and zero is always returned.
     /// </summary>

@@ -68,8 +68,8 @@ internal class WindowManager : IWindowManager
 }
 
 /// <summary>
-/// A tool's window, placed at its last content frame; its moves, resizes and presenter states go
-/// back to the tool window controller.
+/// A tool's window, placed at its last content frame when that is on a display; its moves, resizes
+/// and presenter states go back to the tool window controller.
 /// </summary>
 internal class ToolWindow : BaseWindow
 {
@@ -82,7 +82,9 @@ internal class ToolWindow : BaseWindow
         this.id = id;
         this.manager = manager;
         Title = UriConfig.UI.Name(id);
-        if (status?.LastContentFrame is { IsValid: true, X: {} x, Y: {} y, Width: {} width, Height: {} height })
+        // The last frame is used only while it lies on a display's work area; touching one is not enough.
+        if (status?.LastContentFrame is { IsValid: true, X: {} x, Y: {} y, Width: {} width, Height: {} height } frame
+            && SystemInterop.GetWorkAreas().Any(area => frame.Intersects(area)))
         {
             AppWindow.Move(new PointInt32(x, y));
             AppWindow.ResizeClient(new SizeInt32(width, height));
