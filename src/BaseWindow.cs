@@ -142,6 +142,8 @@ public class BaseWindow : Microsoft.UI.Xaml.Window
 
     internal void ActivateWindow()
     {
+        // Bringing a minimized window to the foreground leaves it minimized, so it is restored first.
+        if (AppWindow.Presenter is OverlappedPresenter { State: OverlappedPresenterState.Minimized } presenter) presenter.Restore();
         SystemInterop.NativeMethods.SetForegroundWindow(WindowHandle);
     }
 

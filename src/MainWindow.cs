@@ -3,6 +3,7 @@ using Microsoft.UI.Dispatching;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;
 using Microsoft.Windows.Storage.Pickers;
+using Windows.Graphics;
 
 namespace SYNCROOM;
 
@@ -24,6 +25,11 @@ internal class MainWindow : BaseWindow, INavigator, IToolWindowControllable, IAc
     private readonly SettingsManager windowSettingsManager = new(UriConfig.Settings.WindowSettingsFileUrl);
 
     /// <summary>
+    /// The client size while last restored: a minimized or maximized window's size is not its own.
+    /// </summary>
+    private SizeInt32 restoredClientSize;
+
+    /// <summary>
     /// Engine notifications arrive off the UI thread; window work is queued here.
     /// </summary>
     private readonly DispatcherQueue uiQueue = DispatcherQueue.GetForCurrentThread();
@@ -37,6 +43,11 @@ internal class MainWindow : BaseWindow, INavigator, IToolWindowControllable, IAc
         if (settings is { ClientWidth: {} width, ClientHeight: {} height })
             AppWindow.ResizeClient(new(width, height));
         else ResizeToDefault();
+        restoredClientSize = AppWindow.ClientSize;
+        AppWindow.Changed += (sender, _) =>
+        {
+            if (sender.Presenter is OverlappedPresenter { State: OverlappedPresenterState.Restored }) restoredClientSize = sender.ClientSize;
+        };
         if (AppWindow.Presenter is OverlappedPresenter presenter)
         {
             if (settings?.PresenterState == OverlappedPresenterState.Maximized) presenter.Maximize();
@@ -63,7 +74,7 @@ internal class MainWindow : BaseWindow, INavigator, IToolWindowControllable, IAc
     /// </summary>
     private void OnClosed(object sender, WindowEventArgs args)
     {
-        var settings = new WindowSettings { ClientWidth = AppWindow.ClientSize.Width, ClientHeight = AppWindow.ClientSize.Height };
+        var settings = new WindowSettings { ClientWidth = restoredClientSize.Width, ClientHeight = restoredClientSize.Height };
         if (AppWindow.Presenter is OverlappedPresenter presenter) settings.PresenterState = presenter.State;
         windowSettingsManager.Save(settings);
         AppDelegate?.ExtraSettingsEditor.Save();
