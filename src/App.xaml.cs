@@ -176,7 +176,7 @@ namespace SYNCROOM
                         if (args.Notification.Object is string windowId && windowManager is IWindowManager manager)
                         {
                             manager.PresentTool(windowId);
-                            if (windowId == "5371CF4B-719A-4C85-B056-938642B3F99D")
+                            if (windowId == Identifier.Tool.Chat)
                                 (window as BaseWindow)?.StopFlashWindow();
                         }
                     });

@@ -61,7 +61,7 @@ internal class Lifecycle
     {
         // SYNCROOM /engineから通知される情報をここで管理する情報に変換して発行する.
 
-        if (args.Notification.ServiceId != "4BEBE863-E2D6-4FAC-B8CB-55586F405DD1")
+        if (args.Notification.ServiceId != Identifier.Service.Lifecycle)
         {
             return;
         }

@@ -101,7 +101,7 @@ internal class Navigator
     {
         // SYNCROOM /engineから通知される情報をここで管理する情報に変換して発行する.
 
-        if (args.Notification.ServiceId != "B658ACA5-8B4A-4532-8B68-838ABF0CB461")
+        if (args.Notification.ServiceId != Identifier.Service.Navigation)
         {
             return;
         }

@@ -55,7 +55,7 @@ internal class StudioManager
     private void OnPosted(Broadcaster.ServiceNotificationEventArgs args)
     {
         // Notifications from every other service share this subscription and are ignored here.
-        if (args.Notification.ServiceId != "5021EF14-B2BC-41AE-B3E3-CA5478D41E05")
+        if (args.Notification.ServiceId != Identifier.Service.Studio)
         {
             return;
         }
@@ -76,7 +76,7 @@ internal class StudioManager
                         // no new message.
                         if (lastChatId != null && ChatLastId != null && ChatLastId != lastChatId)
                         {
-                            RequestFlashWindow("5371CF4B-719A-4C85-B056-938642B3F99D");
+                            RequestFlashWindow(Identifier.Tool.Chat);
                         }
                         ChatLastId = lastChatId;
                     }

@@ -36,7 +36,7 @@ internal class Toolbox : IToolInfoProvidable
     }
     private void OnPosted(Broadcaster.ServiceNotificationEventArgs args)
     {
-        if (args.Notification.ServiceId != "87527A9D-3C17-4153-BE5B-402A03ABACA9")
+        if (args.Notification.ServiceId != Identifier.Service.Toolbox)
         {
             return;
         }

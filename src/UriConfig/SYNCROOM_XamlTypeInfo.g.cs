@@ -75,10 +75,10 @@ namespace SYNCROOM.UriConfig {
         internal static global::System.Uri BaseDirectory = new global::System.Uri(global::System.IO.Path.Combine(Assembly.DirectoryPath, @"Assets\ui"));
         internal static global::System.String Name(global::System.String id) {
             var name = id switch {
-                @"93166F10-210C-4F72-B409-BBD33A9E24AA" => "SYNCROOM",
-                @"81C82FDD-42CC-4C17-ADE5-E5759D7F1607" => "Metronome",
-                @"8185DEA6-768C-4E75-BED3-AFBFDB48BDB6" => "Audio Player",
-                @"5371CF4B-719A-4C85-B056-938642B3F99D" => "Chat",
+                global::SYNCROOM.Identifier.Tool.System => "SYNCROOM",
+                global::SYNCROOM.Identifier.Tool.Metronome => "Metronome",
+                global::SYNCROOM.Identifier.Tool.AudioPlayer => "Audio Player",
+                global::SYNCROOM.Identifier.Tool.Chat => "Chat",
                 _ => "",
             };
             return name;
