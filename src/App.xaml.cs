@@ -121,13 +121,13 @@ namespace SYNCROOM
             CoreInterop.Login();
 
             // コマンドライン引数の消化
-            var args2 = Environment.GetCommandLineArgs();
+            var commandLineArgs = Environment.GetCommandLineArgs();
             // Exactly two arguments means the executable path plus one command; other counts are
             // ignored.
-            if (args2?.Length == 2)
+            if (commandLineArgs?.Length == 2)
             {
                 NDAppInterop.ReflectVstMode();
-                CoreInterop.RunUriCommand(args2[1]);
+                CoreInterop.RunUriCommand(commandLineArgs[1]);
             }
         }
 
@@ -143,11 +143,11 @@ namespace SYNCROOM
                 if (args.Kind != ExtendedActivationKind.Launch || args.Data is not Windows.ApplicationModel.Activation.ILaunchActivatedEventArgs launchArgs) return;
                 // Splitting on quotes turns a quoted line such as "app.exe" "cmd" into two parts,
                 // the second being the command.
-                var launchArgs2 = launchArgs.Arguments.Split('"', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-                if (launchArgs2.Length == 2)
+                var launchArgParts = launchArgs.Arguments.Split('"', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                if (launchArgParts.Length == 2)
                 {
                     NDAppInterop.ReflectVstMode();
-                    CoreInterop.RunUriCommand(launchArgs2[1]);
+                    CoreInterop.RunUriCommand(launchArgParts[1]);
                 }
             });
         }

@@ -80,10 +80,9 @@ internal class Lifecycle
                         var value = args.Notification.Value?.GetInt64();
                         if (value is not null)
                         {
-                            var appState = (long)value;
-                            // An app state of 3 triggers a restart prompt; all other values are
+                            // Only ShouldRestart triggers a restart prompt; all other states are
                             // ignored.
-                            if ((int)appState == 3)
+                            if ((AppState)(int)value == AppState.ShouldRestart)
                             {
                                 var notification = new Notification
                                 {
@@ -111,10 +110,9 @@ internal class Lifecycle
                         var value = args.Notification.Value?.GetInt64();
                         if (value is not null)
                         {
-                            var nextState = (long)value;
                             // The value is cast to the enum without range checking, so undefined
                             // numbers pass through as they are.
-                            SessionState = (SessionState)(int)nextState;
+                            SessionState = (SessionState)(int)value;
                         }
                     }
                     catch

@@ -197,8 +197,7 @@ internal class Navigator
                         var value = args.Notification.Value?.GetBoolean();
                         if (value is not null)
                         {
-                            var b = (bool)value;
-                            ShouldAlertExternalLink = b;
+                            ShouldAlertExternalLink = (bool)value;
                         }
                     }
                     catch
@@ -215,14 +214,13 @@ internal class Navigator
                         var value = args.Notification.Value?.GetInt64();
                         if (value is not null)
                         {
-                            var i = (long)value;
-                            ZoomFactor = (int)i;
+                            ZoomFactor = (int)value;
                         }
                         else
                         {
-                            // A missing value clears the zoom unless the transaction id is 1, in
-                            // which case the current zoom is kept.
-                            if (args.Notification.TransactionId != 1)
+                            // A missing value clears the zoom unless the transaction is a general
+                            // action, in which case the current zoom is kept.
+                            if (args.Notification.TransactionId != Identifier.Transaction.generalAction)
                             {
                                 ZoomFactor = null;
                             }
@@ -243,12 +241,11 @@ internal class Navigator
                         var value = args.Notification.Value?.GetBoolean();
                         if (value is not null)
                         {
-                            var b = (bool)value;
                             // The value is stored but not saved here; IExtraSettingsEditor.Save
                             // must be called for it to persist.
                             if (extraSettingsEditorDelegate is not null)
                             {
-                                extraSettingsEditorDelegate.IsDisabledGpu = b;
+                                extraSettingsEditorDelegate.IsDisabledGpu = (bool)value;
                             }
                         }
                     }

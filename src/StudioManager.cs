@@ -59,8 +59,7 @@ internal class StudioManager
         {
             return;
         }
-        const StudioManager.WidgetId chatMessagesId = StudioManager.WidgetId.ChatMessages;
-        if (args.Notification.WidgetId == (Int32)chatMessagesId && args.Notification.Error.Code == Services.Success)
+        if (args.Notification.WidgetId == (int)WidgetId.ChatMessages && args.Notification.Error.Code == Services.Success)
         {
             try
             {
