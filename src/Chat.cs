@@ -43,7 +43,7 @@ internal struct ChatMessageList
     /// Null when the "messages" key is absent.
     /// </summary>
     [JsonPropertyName("messages")]
-    public ChatMessage[]? ChatMessage { get; set; }
+    public ChatMessage[]? Messages { get; set; }
 }
 
 #nullable disable

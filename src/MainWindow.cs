@@ -108,8 +108,8 @@ internal class MainWindow : BaseWindow, INavigator, IToolWindowControllable, IAc
     void IToolWindowControllable.StorePresentationState(string id, WindowPresentationState state)
         => RequestToolbox(Toolbox.WidgetId.LastPresentationState, id, (int)state);
 
-    void IToolWindowControllable.SetPresented(string id, bool Presented)
-        => RequestToolbox(Toolbox.WidgetId.IsPresented, id, Presented);
+    void IToolWindowControllable.SetPresented(string id, bool isPresented)
+        => RequestToolbox(Toolbox.WidgetId.IsPresented, id, isPresented);
 
     void IToolWindowControllable.PinTool(string id, bool isPinned)
         => RequestToolbox(Toolbox.WidgetId.IsPinned, id, isPinned);

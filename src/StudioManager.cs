@@ -67,9 +67,9 @@ internal class StudioManager
                 if (valueJson != null)
                 {
                     var chatMessageList = JsonSerializer.Deserialize<ChatMessageList>(valueJson);
-                    if (chatMessageList.ChatMessage is { Length: > 0 })
+                    if (chatMessageList.Messages is { Length: > 0 })
                     {
-                        var lastChatId = chatMessageList.ChatMessage.Last().Id;
+                        var lastChatId = chatMessageList.Messages.Last().Id;
                         // The first list after startup or after an empty list only records the id,
                         // so existing history never triggers a flash; an unchanged last id means
                         // no new message.

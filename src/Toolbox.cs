@@ -178,7 +178,7 @@ internal class Toolbox : IToolInfoProvidable
         {
             // First throws when no property matches, which is turned into null by the catch below;
             // a null catalog or list also gives null.
-            return Catalog?.Proprties?.First(property => property.Id == id).WindowConfig;
+            return Catalog?.Properties?.First(property => property.Id == id).WindowConfig;
         }
         catch
         {
@@ -202,7 +202,7 @@ internal class Toolbox : IToolInfoProvidable
 internal struct ToolCatalog
 {
     [JsonPropertyName("catalog")]
-    public ToolProperty[]? Proprties { get; set; }
+    public ToolProperty[]? Properties { get; set; }
 }
 internal struct ToolProperty
 {

@@ -209,7 +209,7 @@ namespace SYNCROOM {
     internal interface IToolWindowControllable {
         internal void StoreContentFrame(string id, ContentFrame frame);
         internal void StorePresentationState(string id, WindowPresentationState state);
-        internal void SetPresented(string id, bool Presented);
+        internal void SetPresented(string id, bool isPresented);
         internal void PinTool(string id, bool isPinned);
         internal void DockTool(string id);
     }
